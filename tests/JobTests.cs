@@ -235,4 +235,241 @@ public class JobTests : GameTest
         Do("wait 60");
         Assert.Equal("TitleScene", Program.SceneName);
     }
+
+    [Fact]
+    public void J6_RegularItemAfterFifteenDotsGoesAfterFifteenSeconds()
+    {
+        Play("PacZaniaScene", "wait 130");
+        HoldGhosts();
+        Set(Game, "PickupCountDots", 14);
+        Do("wait 20");
+        FruitBonusScript bonus = Find<FruitBonusScript>();
+        Assert.Equal(FruitBonusScript.BonusTypes.Cherry, bonus.GetCurrentBonusDetails().BonusType);
+        Assert.Contains(All<Renderer>(), r => r.name == "Cherry");
+        Do("wait 900");
+        Assert.Null(bonus.GetCurrentBonusDetails());
+        Assert.DoesNotContain(All<Renderer>(), r => r.name == "Cherry");
+    }
+
+    [Fact]
+    public void J6_SpecialItemDependsOnPowerPillsAndTakingItGivesItsBonus()
+    {
+        // No power pill eaten: level 1's second special item, Score Up, on the 90th dot; the player runs up onto it
+        Play("PacZaniaScene", "wait 10");
+        HoldGhosts();
+        Set(Game, "PickupCountDots", 89);
+        FruitBonusScript bonus = Find<FruitBonusScript>();
+        Do("upArrow 125");
+        WaitFor(() => bonus.GetCurrentBonusDetails() != null, 60);
+        Assert.Equal(FruitBonusScript.BonusTypes.ScoreUpPellet, bonus.GetCurrentBonusDetails().BonusType);
+        int score = GameState.PlayerScore;
+        WaitFor(() => bonus.GetCurrentBonusDetails() == null, 120);
+        Assert.Equal(score + 60 + 60 + 7650, GameState.PlayerScore);
+        Assert.Contains("Score text 7650", Do("show"));
+        Assert.True(GameState.ScoreUpActive);
+
+        // A power pill eaten: the first special item, Speed Up, which lasts until the player dies
+        GameState.ResetGameState();
+        Play("PacZaniaScene", "wait 10");
+        HoldGhosts();
+        Set(Game, "PickupCountDots", 89);
+        Set(Game, "PickupCountPowerPills", 1);
+        bonus = Find<FruitBonusScript>();
+        Do("upArrow 125");
+        WaitFor(() => bonus.GetCurrentBonusDetails() != null, 60);
+        Assert.Equal(FruitBonusScript.BonusTypes.SpeedUpPellet, bonus.GetCurrentBonusDetails().BonusType);
+        WaitFor(() => GameState.SpeedUpActive, 120);
+        Do("wait 70");
+        Assert.True(GameState.SpeedUpActive);
+        SendGhostToPlayer(Ghosts[0]);
+        Do("wait 2");
+        Assert.False(GameState.SpeedUpActive);
+    }
+
+    [Fact]
+    public void J7_ExtraLives()
+    {
+        GameState.PlayerScore = 99_950;
+        Play("PacZaniaScene", "wait 130");
+        HoldGhosts();
+        Do("wait 20");
+        Assert.Equal(100_010, GameState.PlayerScore);
+        Assert.Equal(4, GameState.PlayerLives);
+        Assert.Contains("SoundClip_ExtraLife", Engine.SoundsPlayed);
+        WaitFor(() => Do("show").Contains("InformationText: ! E X T E N D !"), 60);
+
+        // No more lives until the next threshold
+        Do("wait 20");
+        Assert.Equal(4, GameState.PlayerLives);
+        GameState.PlayerScore = 249_990;
+        Do("wait 20");
+        Assert.Equal(5, GameState.PlayerLives);
+    }
+
+    [Fact]
+    public void J8_RoundClear()
+    {
+        // Level 1 with only the dot left of the start remaining
+        Play("PacZaniaScene", "wait 10");
+        HoldGhosts();
+        KeepOnlyPickupAt(-1f, -4f);
+        Do("wait 150");
+        Assert.Contains("InformationText: ROUND CLEAR!", Do("show"));
+        Assert.Contains("SoundClip_Applause", Engine.SoundsPlayed);
+        Do("wait 560");
+        Assert.Equal("PacZaniaScene", Program.SceneName);
+        Do("wait 60");
+        Assert.Equal("IntermissionScene", Program.SceneName);
+        Assert.Equal(2, GameState.CurrentLevel);
+
+        // After level 8 the next level starts straight away
+        GameState.CurrentLevel = 8;
+        Play("PacZaniaScene", "wait 10");
+        HoldGhosts();
+        KeepOnlyPickupAt(5f, 3f);
+        Do("upArrow 130", "wait 20");
+        Assert.Contains("ROUND CLEAR!", Do("show"));
+        Do("wait 620");
+        Assert.Equal("PacZaniaScene", Program.SceneName);
+        Assert.Contains("ROUND 9", Do("wait 1", "show"));
+    }
+
+    static void KeepOnlyPickupAt(float x, float z)
+    {
+        var pickups = Get<System.Collections.Generic.List<GameObject>>(Game, "Pickups");
+        foreach (GameObject pickup in pickups.Where(p => Mathf.Abs(p.transform.position.x - x) > 0.01f || Mathf.Abs(p.transform.position.z - z) > 0.01f).ToList())
+        {
+            pickups.Remove(pickup);
+            Object.Destroy(pickup);
+        }
+        Assert.Single(pickups);
+    }
+
+    [Fact]
+    public void J9_GameHud()
+    {
+        HighScoreManager.Load();
+        HighScoreManager.AddScore("ACE", 5000, 2);
+        string screen = Play("PacZaniaScene", "wait 1", "show");
+        HoldGhosts();
+        Assert.Contains("ScoreText: 0", screen);
+        Assert.Contains("HighScoreText: 5000", screen);
+        Assert.Equal(3, screen.Split('\n').Count(line => line.Trim() == "ᗧ"));
+        Assert.Contains("MusicText: ♬ Block Town / remix by ChiptuneFan", screen);
+
+        // The music credit fades out after 5 seconds
+        Assert.Contains("MusicText", Do("wait 320", "show"));
+        screen = Do("wait 60", "show");
+        Assert.DoesNotContain("MusicText", screen);
+        Assert.True(GameState.PlayerScore > 0);
+        Assert.Contains($"ScoreText: {GameState.PlayerScore}", screen);
+    }
+
+    [Fact]
+    public void J10_PauseMenu()
+    {
+        Play("PacZaniaScene", "wait 130");
+        HoldGhosts();
+        string screen = Do("p", "wait 15", "show");
+        foreach (string item in new[] { "> Continue", "Settings", "Buy me a Coffee", "Exit Game" })
+        {
+            Assert.Contains(item, screen);
+        }
+        Vector3 frozen = Player.position;
+        Do("wait 30");
+        Assert.Equal(frozen, Player.position);
+
+        // Continue resumes
+        Assert.DoesNotContain("Continue", Do("space", "wait 5", "show"));
+        Assert.NotEqual(frozen, Player.position);
+
+        // Camera type and zoom changed in the pause menu apply at once
+        Do("p", "wait 15", "downArrow", "space", "wait 15", "space", "wait 15", "downArrow", "space");
+        Assert.False(Camera.main.orthographic);
+        Do("downArrow", "space", "wait 60");
+        Assert.Equal(3f, Camera.main.orthographicSize, 1);
+
+        // Exit Game returns to the title
+        Do("escape", "wait 15", "escape", "wait 15", "downArrow", "downArrow", "space");
+        Assert.Equal("TitleScene", Program.SceneName);
+    }
+
+    [Fact]
+    public void J11_DisplaySettings()
+    {
+        string[] toDisplaySettings = { "wait 30", "downArrow", "space", "wait 15", "space", "wait 15", "show" };
+        Assert.Contains("> Window Mode: Borderless Window", Play("TitleScene", toDisplaySettings));
+        string screen = Do("space", "downArrow", "space", "downArrow", "space", "space", "show");
+        Assert.Contains("Window Mode: Maximized Window", screen);
+        Assert.Contains("Camera Type: Perspective", screen);
+        Assert.Contains("Camera Zoom: Too Far", screen);
+        Assert.Equal(FullScreenMode.MaximizedWindow, Screen.fullScreenMode);
+
+        // Still set after a restart, and the game camera follows them
+        Restart();
+        Assert.Contains("> Window Mode: Maximized Window", Play("TitleScene", toDisplaySettings));
+        Assert.Equal(FullScreenMode.MaximizedWindow, Screen.fullScreenMode);
+        Play("PacZaniaScene", "wait 2");
+        Assert.False(Camera.main.orthographic);
+        Assert.Equal(3.4f, Camera.main.orthographicSize, 2);
+    }
+
+    [Fact]
+    public void J12_AudioSettings()
+    {
+        string[] toAudioSettings = { "wait 30", "downArrow", "space", "wait 15", "downArrow", "space", "wait 15", "show" };
+        Assert.Contains("> Music Volume: Loud", Play("TitleScene", toAudioSettings));
+        AudioSource music = Named("Menu").GetComponents<AudioSource>()[0];
+        AudioSource effects = Named("Menu").GetComponents<AudioSource>()[1];
+        Assert.True(music.isPlaying);
+        foreach (float volume in new[] { 0.5f, 0.1f, 0f })
+        {
+            Do("space");
+            Assert.Equal(volume, music.volume);
+        }
+        Assert.False(music.isPlaying);
+        Assert.Contains("Sound Effects Volume: Medium", Do("downArrow", "space", "show"));
+        Assert.Equal(0.5f, effects.volume);
+
+        // Kept after a restart
+        Restart();
+        Assert.Contains("Music Volume: Off", Play("TitleScene", toAudioSettings));
+        Assert.False(Named("Menu").GetComponents<AudioSource>()[0].isPlaying);
+        Assert.Equal(0.5f, Named("Menu").GetComponents<AudioSource>()[1].volume);
+    }
+
+    [Fact]
+    public void J13_EditControls()
+    {
+        string[] toEditControls = { "wait 30", "downArrow", "space", "wait 15", "downArrow", "downArrow", "space", "wait 15", "show" };
+        string screen = Play("TitleScene", toEditControls);
+        foreach (string binding in new[] { "Up: Up Arrow", "Down: Down Arrow", "Left: Left Arrow", "Right: Right Arrow", "Jump: Space", "Pause: P" })
+        {
+            Assert.Contains(binding, screen);
+        }
+        Assert.Contains("Jump: Button South", Do("space", "wait 15", "show"));
+        Do("space", "wait 15");
+
+        // Choose Jump and press w; Escape cancels a rebinding
+        Assert.Contains("Press key or button for 'Jump'", Do("downArrow 1", "downArrow", "downArrow", "downArrow", "downArrow", "space", "show"));
+        Assert.Contains("> Jump: W", Do("w", "wait 15", "show"));
+        Do("space", "escape", "wait 15");
+        Assert.Contains("> Jump: W", Do("show"));
+
+        // The new key jumps in the game, the old one no more
+        Play("PacZaniaScene", "wait 130");
+        HoldGhosts();
+        Do("space 2", "wait 20");
+        Assert.Equal(0f, Player.position.y);
+        Do("w 2", "wait 20");
+        Assert.True(Player.position.y > 0.5f);
+
+        // Kept after a restart; Reset to defaults restores the keys
+        Restart();
+        Assert.Contains("Jump: W", Play("TitleScene", toEditControls));
+        Do("downArrow", "downArrow", "downArrow", "downArrow", "downArrow", "downArrow", "downArrow", "space", "wait 15");
+        Assert.Contains("Jump: Space", Do("show"));
+        Restart();
+        Assert.Contains("Jump: Space", Play("TitleScene", toEditControls));
+    }
 }
