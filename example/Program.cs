@@ -30,6 +30,7 @@ public static class Program
     {
         output = writer;
         SceneManager.LoadScene(firstScene);
+        Frames(1);
         string line;
         while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
         {

@@ -1,6 +1,7 @@
 using System.Linq;
 using Assembly_CSharp;
 using UnityEngine;
+using UnityEngine.UIElements;
 using Xunit;
 
 // One test for each job of shared/JOBS.md, run through the example's scenes as a player runs them
@@ -309,7 +310,8 @@ public class JobTests : GameTest
     [Fact]
     public void J8_RoundClear()
     {
-        // Level 1 with only the dot left of the start remaining
+        // Level 7 with only the dot left of the start remaining: then level 8's intermission
+        GameState.CurrentLevel = 7;
         Play("PacZaniaScene", "wait 10");
         HoldGhosts();
         KeepOnlyPickupAt(-1f, -4f);
@@ -320,7 +322,7 @@ public class JobTests : GameTest
         Assert.Equal("PacZaniaScene", Program.SceneName);
         Do("wait 60");
         Assert.Equal("IntermissionScene", Program.SceneName);
-        Assert.Equal(2, GameState.CurrentLevel);
+        Assert.Equal(8, GameState.CurrentLevel);
 
         // After level 8 the next level starts straight away
         GameState.CurrentLevel = 8;
@@ -471,5 +473,160 @@ public class JobTests : GameTest
         Assert.Contains("Jump: Space", Do("show"));
         Restart();
         Assert.Contains("Jump: Space", Play("TitleScene", toEditControls));
+    }
+
+    [Fact]
+    public void J14_ViewHighscores()
+    {
+        HighScoreManager.Load();
+        HighScoreManager.AddScore("ACE", 5000, 3);
+        string screen = Play("TitleScene", "wait 30", "downArrow", "downArrow", "space", "wait 15", "show");
+        Assert.Contains("POS NAME   LEVEL     SCORE", screen);
+        Assert.Contains(" 1. ACE        3      5000", screen);
+        Assert.Matches(@"\n  10\. +0\n", screen);
+        Assert.DoesNotContain("Your score", screen);
+    }
+
+    [Fact]
+    public void J14_NewHighScoreEntry()
+    {
+        HighScoreManager.Load();
+        HighScoreManager.AddScore("ACE", 5000, 3);
+        GameState.PlayerScore = 6000;
+        GameState.CurrentLevel = 2;
+        string screen = Play("TitleScene", "wait 30", "show");
+        Assert.Contains("You got a new high score!", screen);
+        Assert.Contains(">  _______  <", screen);
+
+        // Up/down pick the letter, left/right the place, Jump goes on; after the last place the name is saved
+        Do("upArrow", "space", "upArrow", "upArrow", "upArrow", "downArrow", "leftArrow", "upArrow", "rightArrow", "space");
+        Assert.Contains(">  BB", Do("wait 3", "show"));
+        screen = Do("space", "space", "space", "space", "space", "wait 15", "show");
+        Assert.Contains(" 1. BB         2      6000", screen);
+        Assert.Contains(" 2. ACE        3      5000", screen);
+        Button newLine = Find<UIDocument>().rootVisualElement.Q<VisualElement>("Buttons")
+            .Children().OfType<Button>().First(b => b.text.StartsWith(" 1."));
+        Assert.Equal(Color.yellow, newLine.style.color.value);
+        HighScoreManager.Load();
+        Assert.Equal("BB", HighScoreManager.GetHighScores()[0].Name);
+
+        // A score that does not rank shows the table with the player's score
+        for (int i = 0; i < 10; i++)
+        {
+            HighScoreManager.AddScore("TOP", 9000, 8);
+        }
+        GameState.PlayerScore = 100;
+        screen = Play("TitleScene", "wait 30", "show");
+        Assert.Contains("Your score: 100", screen);
+        Assert.Contains(" 1. TOP        8      9000", screen);
+        Assert.DoesNotContain("Enter your name", screen);
+    }
+
+    [Fact]
+    public void J15_Credits()
+    {
+        Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "space");
+        Assert.Equal("PacZaniaScene", Program.SceneName);
+        string screen = Do("wait 30", "show");
+        Assert.Contains("Pac-Zania", screen);
+        Assert.DoesNotContain("ScoreText", screen);
+        Assert.Null(Find<PlayerScript>());
+        Assert.Empty(All<PickupScript>());
+        Assert.NotNull(Camera.main.transform.parent.GetComponent<GhostScript>());
+
+        // The camera rides a ghost while the pages fade in and out in turn
+        Vector3 camera = Camera.main.transform.position;
+        screen = Do("wait 330", "show");
+        Assert.Contains("Developed by", screen);
+        Assert.DoesNotContain("Pac-Zania", screen);
+        Assert.NotEqual(camera, Camera.main.transform.position);
+
+        // Any key returns to the title
+        Do("x");
+        Assert.Equal("TitleScene", Program.SceneName);
+    }
+
+    [Fact]
+    public void J16_QuitGame()
+    {
+        string screen = Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "downArrow", "downArrow", "show", "space", "show");
+        Assert.Contains("> Quit Game", screen);
+        Assert.True(Engine.QuitRequested);
+        Assert.Single(screen.Split('\n'), line => line.StartsWith("=="));
+    }
+
+    [Fact]
+    public void J17_BuyMeACoffee()
+    {
+        var errors = new System.IO.StringWriter();
+        System.IO.TextWriter standardError = System.Console.Error;
+        System.Console.SetError(errors);
+        try
+        {
+            Assert.Contains("> Buy me a Coffee", Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "downArrow", "show", "space"));
+        }
+        finally
+        {
+            System.Console.SetError(standardError);
+        }
+        Assert.Contains("https://www.buymeacoffee.com/examplecreator", errors.ToString());
+    }
+
+    [Fact]
+    public void J18_LevelScenery()
+    {
+        // Haunted Library: main light off, a candle light on the player, lanterns flicker
+        GameState.CurrentLevel = 8;
+        Play("PacZaniaScene", "wait 2");
+        Assert.False(Named("MainLight").activeSelf);
+        Assert.Equal(LightType.Point, Player.Find("PlayerCandleLight").GetComponent<Light>().type);
+        LanternScript lantern = All<LanternScript>().First();
+        float intensity = lantern.Light.intensity;
+        Do("wait 3");
+        Assert.NotEqual(intensity, lantern.Light.intensity);
+
+        // Ice Fortress: the mist drifts and the snow shows, only there; pickups bob
+        GameState.CurrentLevel = 6;
+        Play("PacZaniaScene", "wait 2");
+        Vector3 mist = Named("IceFortressMist1").transform.position;
+        float pickup = All<PickupScript>().First().transform.position.y;
+        Do("wait 10");
+        Assert.NotEqual(mist, Named("IceFortressMist1").transform.position);
+        Assert.NotEqual(pickup, All<PickupScript>().First().transform.position.y);
+        Assert.True(Named("Snowfall").activeSelf);
+        GameState.CurrentLevel = 1;
+        Play("PacZaniaScene", "wait 2");
+        Assert.False(Named("Snowfall").activeSelf);
+        Assert.False(Named("IceFortressMist1").activeSelf);
+
+        // Space Base: dishes turn, the back board rotates and follows the player, scaffolds stand around
+        GameState.CurrentLevel = 4;
+        Play("PacZaniaScene", "wait 2");
+        HoldGhosts();
+        Quaternion dish = All<SatelliteDishScript>().First().transform.rotation;
+        Quaternion board = Named("BackBoardObject").transform.rotation;
+        Do("wait 330");
+        Assert.NotEqual(dish, All<SatelliteDishScript>().First().transform.rotation);
+        Assert.NotEqual(board, Named("BackBoardObject").transform.rotation);
+        Assert.Equal(Player.position.x, Named("BackBoardObject").transform.position.x);
+        Assert.Equal(10, All<Renderer>().Count(r => r.name == "SpaceBaseScaffold"));
+
+        // Sandbox Land: the water back board follows the player
+        GameState.CurrentLevel = 5;
+        Play("PacZaniaScene", "wait 160");
+        Assert.Equal(Player.position.z, Named("BackBoardObject").transform.position.z);
+        Assert.Equal(Player.position.x, Named("BackBoardObject").transform.position.x);
+
+        // Candyland: the back board scrolls each time the player wraps round, and wraps itself
+        GameState.CurrentLevel = 2;
+        Play("PacZaniaScene", "wait 130");
+        HoldGhosts();
+        foreach (float expected in new[] { 18f, 36f, 14f })
+        {
+            Set(Game, "PlayerPositionVector", new Vector3(0.1f, 0f, 10f));
+            Set(Game, "PlayerMovementVector", new Vector3(-1f, 0f, 0f));
+            Do("wait 30");
+            Assert.Equal(expected, Named("BackBoardObject").transform.position.x);
+        }
     }
 }
