@@ -224,7 +224,6 @@ namespace UnityEngine.InputSystem
 
     public class InputControl
     {
-        public string name { get; internal set; }
         public string path { get; internal set; }
     }
 
@@ -237,7 +236,7 @@ namespace UnityEngine.InputSystem
 
         Keyboard()
         {
-            keys = keyNames.ToDictionary(n => n.ToLowerInvariant(), n => new KeyControl { name = n, path = "/Keyboard/" + n });
+            keys = keyNames.ToDictionary(n => n.ToLowerInvariant(), n => new KeyControl { path = "/Keyboard/" + n });
             anyKey = new AnyKeyControl(this);
         }
 
@@ -274,7 +273,6 @@ namespace UnityEngine.InputSystem
             internal AnyKeyControl(Keyboard keyboard)
             {
                 this.keyboard = keyboard;
-                name = "anyKey";
                 path = "/Keyboard/anyKey";
             }
 
