@@ -64,12 +64,11 @@ namespace UnityEngine
                 }
             }
 
-            while (destroyQueue.Count > 0)
+            foreach (Object obj in destroyQueue)
             {
-                Object obj = destroyQueue[0];
-                destroyQueue.RemoveAt(0);
                 DestroyNow(obj);
             }
+            destroyQueue.Clear();
             objects.RemoveAll(o => o.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
             inFrame = false;
@@ -202,7 +201,7 @@ namespace UnityEngine
                     {
                         field.SetValue(component, mapped);
                     }
-                    else if (value is Object[] array && array.Any(item => item is not null && map.ContainsKey(item)))
+                    else if (value is Object[] array)
                     {
                         var remapped = (Object[])array.Clone();
                         for (int i = 0; i < remapped.Length; i++)
