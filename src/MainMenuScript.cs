@@ -476,7 +476,7 @@ public class MainMenuScript : MonoBehaviour
                 SceneManager.LoadScene("PacZaniaScene");
                 break;
             case MenuItem.MenuItemActions.BuyMeACoffee:
-                System.Diagnostics.Process.Start("https://www.buymeacoffee.com/examplecreator");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.buymeacoffee.com/examplecreator") { UseShellExecute = true });
                 break;
             case MenuItem.MenuItemActions.QuitGame:
                 Application.Quit();

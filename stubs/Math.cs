@@ -273,24 +273,16 @@ namespace UnityEngine
         public static float Round(float f) => MathF.Round(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
-        // Critically damped spring towards the target, over the frame's deltaTime
+        // Critically damped spring towards the target, over the frame's deltaTime:
+        // offset(t) = (offset + (velocity + omega * offset) * t) * e^(-omega * t)
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
-            float deltaTime = Time.deltaTime;
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float output = target + (change + temp) * decay;
-            if ((target - current > 0f) == (output > target))
-            {
-                output = target;
-                currentVelocity = deltaTime > 0 ? (output - target) / deltaTime : 0;
-            }
-            return output;
+            float omega = 2f / Math.Max(0.0001f, smoothTime);
+            float offset = current - target;
+            float drive = (currentVelocity + omega * offset) * Time.deltaTime;
+            float fade = MathF.Exp(-omega * Time.deltaTime);
+            currentVelocity = (currentVelocity - omega * drive) * fade;
+            return target + (offset + drive) * fade;
         }
     }
 

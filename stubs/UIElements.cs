@@ -17,7 +17,7 @@ namespace UnityEngine.UIElements
             this.path = path;
         }
 
-        // A fresh element tree from the UXML file: ui:VisualElement, ui:Label and ui:Button with name, text and class
+        // A fresh element tree from the UXML file: ui:VisualElement, ui:Label and ui:Button with name, text, class and a style's width
         internal VisualElement CloneTree()
         {
             var root = new VisualElement();
@@ -41,6 +41,8 @@ namespace UnityEngine.UIElements
                     continue;
                 }
                 element.name = (string)node.Attribute("name");
+                string width = ((string)node.Attribute("style") ?? "").Split(';').Select(rule => rule.Split(':')).FirstOrDefault(rule => rule[0].Trim() == "width")?[1];
+                element.style.width = width == null ? 0 : float.Parse(width.Trim().Replace("px", ""), System.Globalization.CultureInfo.InvariantCulture);
                 if (element is TextElement textElement)
                 {
                     textElement.text = (string)node.Attribute("text") ?? "";

@@ -558,18 +558,31 @@ public class JobTests : GameTest
     [Fact]
     public void J17_BuyMeACoffee()
     {
+        // The page's address goes to the desktop's opener: here an xdg-open of the test's own, first on PATH
+        string folder = System.IO.Directory.CreateTempSubdirectory().FullName;
+        string opened = System.IO.Path.Combine(folder, "opened");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + ".new && mv " + opened + ".new " + opened + "\n");
+        System.IO.File.SetUnixFileMode(System.IO.Path.Combine(folder, "xdg-open"), System.IO.UnixFileMode.UserRead | System.IO.UnixFileMode.UserWrite | System.IO.UnixFileMode.UserExecute);
+        string path = System.Environment.GetEnvironmentVariable("PATH");
+        System.Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
         var errors = new System.IO.StringWriter();
         System.IO.TextWriter standardError = System.Console.Error;
         System.Console.SetError(errors);
         try
         {
             Assert.Contains("> Buy me a Coffee", Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "downArrow", "show", "space"));
+            for (int wait = 0; wait < 50 && !System.IO.File.Exists(opened); wait++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
         }
         finally
         {
             System.Console.SetError(standardError);
+            System.Environment.SetEnvironmentVariable("PATH", path);
         }
-        Assert.Contains("https://www.buymeacoffee.com/examplecreator", errors.ToString());
+        Assert.Equal("", errors.ToString());
+        Assert.Equal("https://www.buymeacoffee.com/examplecreator", System.IO.File.ReadAllText(opened).Trim());
     }
 
     [Fact]

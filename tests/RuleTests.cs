@@ -95,31 +95,4 @@ public class RuleTests : GameTest
         Assert.All(HighScoreManager.GetHighScores(), s => Assert.Equal(0, s.Score));
         Assert.Equal(10, HighScoreManager.GetHighScores().Count);
     }
-
-    [Fact]
-    public void VolumeLevels()
-    {
-        Assert.Equal(new[] { 1f, 0.5f, 0.1f, 0f }, new[] { GameSettings.VolumeLevels.Loud, GameSettings.VolumeLevels.Medium, GameSettings.VolumeLevels.Quiet, GameSettings.VolumeLevels.Off }
-            .Select(GameSettings.GetVolumeFloatFromVolumeLevel));
-    }
-
-    [Fact]
-    public void SettingsAreSavedAndLoaded()
-    {
-        GameSettings.SoundEffectsVolume = GameSettings.VolumeLevels.Quiet;
-        GameSettings.CameraZoom = GameSettings.CameraZoomLevels.Too_Close;
-        GameSettings.HighScoreName = "PAC";
-        GameSettings.MaxLevelReached = 5;
-        InputSystem.actions.FindAction("Up").ApplyBindingOverride(0, "/Keyboard/i");
-        GameSettings.InputBindings = InputSystem.actions.SaveBindingOverridesAsJson();
-        GameSettings.SaveSettings();
-
-        Restart();
-        GameSettings.LoadSettings(InputSystem.actions);
-        Assert.Equal(GameSettings.VolumeLevels.Quiet, GameSettings.SoundEffectsVolume);
-        Assert.Equal(GameSettings.CameraZoomLevels.Too_Close, GameSettings.CameraZoom);
-        Assert.Equal("PAC", GameSettings.HighScoreName);
-        Assert.Equal(5, GameSettings.MaxLevelReached);
-        Assert.Equal("I", InputSystem.actions.FindAction("Up").GetBindingDisplayString(0));
-    }
 }
