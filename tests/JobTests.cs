@@ -561,8 +561,9 @@ public class JobTests : GameTest
         // The page's address goes to the desktop's opener: here an xdg-open of the test's own, first on PATH
         string folder = System.IO.Directory.CreateTempSubdirectory().FullName;
         string opened = System.IO.Path.Combine(folder, "opened");
-        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + ".new && mv " + opened + ".new " + opened + "\n");
-        System.IO.File.SetUnixFileMode(System.IO.Path.Combine(folder, "xdg-open"), System.IO.UnixFileMode.UserRead | System.IO.UnixFileMode.UserWrite | System.IO.UnixFileMode.UserExecute);
+        string opener = System.IO.Path.Combine(folder, "xdg-open");
+        System.IO.File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > " + opened + ".new && mv " + opened + ".new " + opened + "\n");
+        System.IO.File.SetUnixFileMode(opener, System.IO.UnixFileMode.UserRead | System.IO.UnixFileMode.UserWrite | System.IO.UnixFileMode.UserExecute);
         string path = System.Environment.GetEnvironmentVariable("PATH");
         System.Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
         var errors = new System.IO.StringWriter();
@@ -582,7 +583,9 @@ public class JobTests : GameTest
             System.Environment.SetEnvironmentVariable("PATH", path);
         }
         Assert.Equal("", errors.ToString());
-        Assert.Equal("https://www.buymeacoffee.com/examplecreator", System.IO.File.ReadAllText(opened).Trim());
+        string address = System.IO.File.ReadAllText(opened).Trim();
+        System.IO.Directory.Delete(folder, true);
+        Assert.Equal("https://www.buymeacoffee.com/examplecreator", address);
     }
 
     [Fact]

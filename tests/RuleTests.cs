@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Assembly_CSharp;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 // The rules the jobs rest on, with no scene
