@@ -67,7 +67,7 @@ public class FruitBonusScript : MonoBehaviour
             case BonusTypes.None:
                 template = null;
                 score = 0; // deliberate (not used)
-                break;
+                return;
             case BonusTypes.Cherry:
                 template = Cherry;
                 score = 1000;

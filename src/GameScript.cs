@@ -1115,6 +1115,7 @@ public class GameScript : MonoBehaviour
             {
                 // Work out our actual new movement vector (because the ice levels need to be able to cancel this out)
                 PlayerMovementVector = desiredMovementVector;
+                PlayerFacingVector = PlayerMovementVector;
 
                 // Cancel out movement, so that we don't change direction requests.
                 desiredMovementVector = Vector3.zero;
@@ -2184,7 +2185,7 @@ public class GameScript : MonoBehaviour
     bool WasAnyKeyOrButtonPressedThisFrame()
     {
 		// Any keyboard key or mouse button
-		if (Keyboard.current.anyKey.wasPressedThisFrame || Mouse.current.leftButton.wasPressedThisFrame || Mouse.current.rightButton.wasPressedThisFrame)
+		if ((Keyboard.current?.anyKey.wasPressedThisFrame ?? false) || (Mouse.current?.leftButton.wasPressedThisFrame ?? false) || (Mouse.current?.rightButton.wasPressedThisFrame ?? false))
 			return true;
 
 		// Standard actions

@@ -343,7 +343,7 @@ public class IntermissionScript : MonoBehaviour
             _playerScript.Jump(_levelType);
             if (_jumpSoundActive)
             {
-                _audioSourceMusic.PlayOneShot(SoundClip_Jump);
+                _audioSourceEffects.PlayOneShot(SoundClip_Jump);
             }
         }
 
@@ -382,7 +382,7 @@ public class IntermissionScript : MonoBehaviour
                 _playerScript.Jump(_levelType);
                 if (_jumpSoundActive)
                 {
-                    _audioSourceMusic.PlayOneShot(SoundClip_Jump);
+                    _audioSourceEffects.PlayOneShot(SoundClip_Jump);
                 }
             }
 
@@ -457,7 +457,7 @@ public class IntermissionScript : MonoBehaviour
             _playerScript.Jump(_levelType);
             if (_jumpSoundActive)
             {
-                _audioSourceMusic.PlayOneShot(SoundClip_Jump);
+                _audioSourceEffects.PlayOneShot(SoundClip_Jump);
             }
         }
 
@@ -502,7 +502,7 @@ public class IntermissionScript : MonoBehaviour
                 _playerScript.Jump(_levelType);
                 if (_jumpSoundActive)
                 {
-                    _audioSourceMusic.PlayOneShot(SoundClip_Jump);
+                    _audioSourceEffects.PlayOneShot(SoundClip_Jump);
                 }
             }
 

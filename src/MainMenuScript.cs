@@ -173,7 +173,7 @@ public class MainMenuScript : MonoBehaviour
         }
 
         // Check key / controller presses
-        if ((Keyboard.current.spaceKey.wasPressedThisFrame) ||
+        if ((Keyboard.current?.spaceKey.wasPressedThisFrame ?? false) ||
             (Gamepad.current?.buttonSouth.wasPressedThisFrame ?? false) ||
             inputActionJump.WasPressedThisFrame())
         {
@@ -185,7 +185,7 @@ public class MainMenuScript : MonoBehaviour
             }
         }
 
-        if (Keyboard.current.escapeKey.wasPressedThisFrame)
+        if (Keyboard.current?.escapeKey.wasPressedThisFrame ?? false)
         {
             if (CurrentMenu == MenuTypes.Main)
             {
@@ -810,9 +810,9 @@ public class MainMenuScript : MonoBehaviour
                     var displayString = inputAction.GetBindingDisplayString(index, InputBinding.DisplayStringOptions.DontUseShortDisplayNames);
                     keyCombinations.Add(displayString);
                 }
-
-                index++;
             }
+
+            index++;
         }
 
         return string.Join(" / ", keyCombinations);

@@ -134,6 +134,14 @@ public class JobTests : GameTest
         Play("PacZaniaScene", "wait 1");
         Assert.Equal(8, Ghosts.Count);
         Assert.Equal(2, Ghosts.Count(g => g.name == "GhostObjectSmall"));
+
+        // Level 17 has level 1's map with all the extra ghosts; a new game's level 1 has the four again
+        GameState.CurrentLevel = 17;
+        Play("PacZaniaScene", "wait 1");
+        Assert.Equal(8, Ghosts.Count);
+        GameState.CurrentLevel = 1;
+        Play("PacZaniaScene", "wait 1");
+        Assert.Equal(4, Ghosts.Count);
     }
 
     [Fact]

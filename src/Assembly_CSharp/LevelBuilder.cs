@@ -331,6 +331,8 @@ internal static class LevelBuilder
 		}
 
 		LevelData lastLevel = AllLevelData[(currentLevel - 1) % AllLevelData.Count];
+		lastLevel.SuePresent = lastLevel.FunkyJumps = lastLevel.SpunkyPresent = false;
+		lastLevel.FunkyCount = 0;
 
 		if (currentLevel >= 2)
 		{
