@@ -6,7 +6,7 @@ using Assembly_CSharp;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on, with no scene
+// The rules the game rests on, with no scene
 public class RuleTests : GameTest
 {
     static string HighScoreFile => Path.Combine(Application.persistentDataPath, "HighScores.dat");

@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UIElements;
 using Xunit;
 
-// One test for each job of shared/JOBS.md, run through the example's scenes as a player runs them
-public class JobTests : GameTest
+// One test for each thing a player does, run through the example's scenes as a player does it
+public class PlayerTests : GameTest
 {
     [Fact]
-    public void J1_TitleScreen()
+    public void TitleScreen()
     {
         string screen = Play("TitleScene", "wait 400", "show");
         foreach (string item in new[] { "Start Game", "Settings", "View Highscores", "Credits", "Buy me a Coffee", "Quit Game", "v" + Application.version })
@@ -39,7 +39,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J2_StartGame()
+    public void StartGame()
     {
         Play("TitleScene", "wait 30", "space");
         Assert.Equal("IntermissionScene", Program.SceneName);
@@ -59,7 +59,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J3_LevelSelect()
+    public void LevelSelect()
     {
         GameSettings.MaxLevelReached = 2;
         GameSettings.SaveSettings();
@@ -86,7 +86,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J4_Intermission()
+    public void Intermission()
     {
         var intermissions = new (string text, string clip)[]
         {
@@ -113,7 +113,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_PlayLevel_BuildsTheMazeAndScoresDots()
+    public void PlayLevel_BuildsTheMazeAndScoresDots()
     {
         string screen = Play("PacZaniaScene", "wait 1", "show");
         Assert.Contains("ROUND 1 /  / LET'S GO TO BLOCK TOWN", screen);
@@ -145,7 +145,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_Movement()
+    public void Movement()
     {
         // A reverse turns at once; a wall stops the player
         Play("PacZaniaScene", "wait 140");
@@ -186,7 +186,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_PowerPillAndEatenGhostScores()
+    public void PowerPillAndEatenGhostScores()
     {
         // Left to the wall, then down over a dot and a power pill: +60 +300, ghosts frightened
         Play("PacZaniaScene", "wait 130");
@@ -219,7 +219,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_GhostTouchKillsAndGameOver()
+    public void GhostTouchKillsAndGameOver()
     {
         Play("PacZaniaScene", "wait 130");
         HoldGhosts();
@@ -246,7 +246,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J6_RegularItemAfterFifteenDotsGoesAfterFifteenSeconds()
+    public void RegularItemAfterFifteenDotsGoesAfterFifteenSeconds()
     {
         Play("PacZaniaScene", "wait 130");
         HoldGhosts();
@@ -261,7 +261,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J6_SpecialItemDependsOnPowerPillsAndTakingItGivesItsBonus()
+    public void SpecialItemDependsOnPowerPillsAndTakingItGivesItsBonus()
     {
         // No power pill eaten: level 1's second special item, Score Up, on the 90th dot; the player runs up onto it
         Play("PacZaniaScene", "wait 10");
@@ -296,7 +296,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J7_ExtraLives()
+    public void ExtraLives()
     {
         GameState.PlayerScore = 99_950;
         Play("PacZaniaScene", "wait 130");
@@ -316,7 +316,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J8_RoundClear()
+    public void RoundClear()
     {
         // Level 7 with only the dot left of the start remaining: then level 8's intermission
         GameState.CurrentLevel = 7;
@@ -356,7 +356,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J9_GameHud()
+    public void GameHud()
     {
         HighScoreManager.Load();
         HighScoreManager.AddScore("ACE", 5000, 2);
@@ -376,7 +376,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J10_PauseMenu()
+    public void PauseMenu()
     {
         Play("PacZaniaScene", "wait 130");
         HoldGhosts();
@@ -405,7 +405,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J11_DisplaySettings()
+    public void DisplaySettings()
     {
         string[] toDisplaySettings = { "wait 30", "downArrow", "space", "wait 15", "space", "wait 15", "show" };
         Assert.Contains("> Window Mode: Borderless Window", Play("TitleScene", toDisplaySettings));
@@ -425,7 +425,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J12_AudioSettings()
+    public void AudioSettings()
     {
         string[] toAudioSettings = { "wait 30", "downArrow", "space", "wait 15", "downArrow", "space", "wait 15", "show" };
         Assert.Contains("> Music Volume: Loud", Play("TitleScene", toAudioSettings));
@@ -449,7 +449,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_EditControls()
+    public void EditControls()
     {
         string[] toEditControls = { "wait 30", "downArrow", "space", "wait 15", "downArrow", "downArrow", "space", "wait 15", "show" };
         string screen = Play("TitleScene", toEditControls);
@@ -484,7 +484,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_ViewHighscores()
+    public void ViewHighscores()
     {
         HighScoreManager.Load();
         HighScoreManager.AddScore("ACE", 5000, 3);
@@ -496,7 +496,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_NewHighScoreEntry()
+    public void NewHighScoreEntry()
     {
         HighScoreManager.Load();
         HighScoreManager.AddScore("ACE", 5000, 3);
@@ -531,7 +531,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J15_Credits()
+    public void Credits()
     {
         Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "space");
         Assert.Equal("PacZaniaScene", Program.SceneName);
@@ -555,7 +555,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J16_QuitGame()
+    public void QuitGame()
     {
         string screen = Play("TitleScene", "wait 30", "downArrow", "downArrow", "downArrow", "downArrow", "downArrow", "show", "space", "show");
         Assert.Contains("> Quit Game", screen);
@@ -564,7 +564,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J17_BuyMeACoffee()
+    public void BuyMeACoffee()
     {
         // The page's address goes to the desktop's opener: here an xdg-open of the test's own, first on PATH
         string folder = System.IO.Directory.CreateTempSubdirectory().FullName;
@@ -597,7 +597,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J18_LevelScenery()
+    public void LevelScenery()
     {
         // Haunted Library: main light off, a candle light on the player, lanterns flicker
         GameState.CurrentLevel = 8;
