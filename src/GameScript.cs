@@ -519,29 +519,29 @@ public class GameScript : MonoBehaviour
 
         if ((levelItem == '#') || (levelItem == 'D') || (levelItem == 'h') || (levelItem == 'H') || (levelItem == 'x'))
         {
-            GameObject legoBlackObjectToAdd = Instantiate(PacManParkWall);
+            GameObject wallObjectToAdd = Instantiate(PacManParkWall);
             if (wallAtLeft)
             {
-                RemoveChild(legoBlackObjectToAdd, "Left");
+                RemoveChild(wallObjectToAdd, "Left");
             }
 
             if (wallAtRight)
             {
-                RemoveChild(legoBlackObjectToAdd, "Right");
+                RemoveChild(wallObjectToAdd, "Right");
             }
 
             if (wallAtBottom)
             {
-                RemoveChild(legoBlackObjectToAdd, "Bottom");
+                RemoveChild(wallObjectToAdd, "Bottom");
             }
 
             if (wallAtTop)
             {
-                RemoveChild(legoBlackObjectToAdd, "Top");
+                RemoveChild(wallObjectToAdd, "Top");
             }
 
-            InstantiateWithLevelMirrors(legoBlackObjectToAdd, mapPositionVector);
-            Destroy(legoBlackObjectToAdd);
+            InstantiateWithLevelMirrors(wallObjectToAdd, mapPositionVector);
+            Destroy(wallObjectToAdd);
         }
         else
         {
@@ -781,7 +781,7 @@ public class GameScript : MonoBehaviour
         }
 
         Material legobrickrandomMaterial = null;
-        int randomTexture = 0;
+        int randomBlockIndex = 0;
 
         // Add the requested object
         currentGameObject = Instantiate(objectToInstantiate);
@@ -795,7 +795,7 @@ public class GameScript : MonoBehaviour
         IceblockScript iceScript = currentGameObject.GetComponent<IceblockScript>();
         if (iceScript != null)
         {
-            randomTexture = iceScript.SetObject(-1, scale);
+            randomBlockIndex = iceScript.SetObject(-1, scale);
         }
 
         // Assign a material, if required
@@ -827,10 +827,10 @@ public class GameScript : MonoBehaviour
             if (iceScript != null)
             {
                 iceScript = mirrorLeftGameObject.GetComponent<IceblockScript>();
-                iceScript.SetObject(randomTexture, scale); //resets the pallet based on pre-set number
+                iceScript.SetObject(randomBlockIndex, scale); //resets the pallet based on pre-set number
 
                 iceScript = mirrorRightGameObject.GetComponent<IceblockScript>();
-                iceScript.SetObject(randomTexture, scale); //resets the pallet based on pre-set number
+                iceScript.SetObject(randomBlockIndex, scale); //resets the pallet based on pre-set number
             }
 
             if (material != null)
@@ -1261,14 +1261,14 @@ public class GameScript : MonoBehaviour
 		int startingPickupsCount = Pickups.Count;
 
 		// Check for pickups that can give bonus points
-		foreach (GameObject pickupObject1 in Pickups)
+		foreach (GameObject pickupObject in Pickups)
 		{
-			if ((Mathf.Abs(pickupObject1.transform.position.x - PlayerObject.transform.position.x) < 3.0f) && (Mathf.Abs(pickupObject1.transform.position.z - PlayerObject.transform.position.z) < 3.0f))
+			if ((Mathf.Abs(pickupObject.transform.position.x - PlayerObject.transform.position.x) < 3.0f) && (Mathf.Abs(pickupObject.transform.position.z - PlayerObject.transform.position.z) < 3.0f))
 			{
-				float distanceToPlayer = Vector2.Distance(new Vector2(pickupObject1.transform.position.x, pickupObject1.transform.position.z), new Vector2(PlayerObject.transform.position.x, PlayerObject.transform.position.z));
+				float distanceToPlayer = Vector2.Distance(new Vector2(pickupObject.transform.position.x, pickupObject.transform.position.z), new Vector2(PlayerObject.transform.position.x, PlayerObject.transform.position.z));
 				if (distanceToPlayer < 0.1)
 				{
-					if (pickupObject1.tag == Tag_PowerPill)
+					if (pickupObject.tag == Tag_PowerPill)
 					{
 						PickupCountPowerPills++;
 						PowerPillStart(9);
@@ -1303,9 +1303,9 @@ public class GameScript : MonoBehaviour
                         }
                     }
 
-					int index = Pickups.IndexOf(pickupObject1);
+					int index = Pickups.IndexOf(pickupObject);
 					Pickups.RemoveAt(index);
-					Destroy(pickupObject1);
+					Destroy(pickupObject);
 
 					if (PickupsMirrorLeft.Count > 0)
 					{
@@ -1329,8 +1329,8 @@ public class GameScript : MonoBehaviour
 			Vector3 bonusPos = bonusScript.GetBonusPosition();
 			if ((Mathf.Abs(bonusPos.x - PlayerObject.transform.position.x) < 3.0f) && (Mathf.Abs(bonusPos.z - PlayerObject.transform.position.z) < 3.0f))
 			{
-				float distanceToPlayer2 = Vector2.Distance(new Vector2(bonusPos.x, bonusPos.z), new Vector2(PlayerObject.transform.position.x, PlayerObject.transform.position.z));
-				if (distanceToPlayer2 < 0.2)
+				float distanceToPlayer = Vector2.Distance(new Vector2(bonusPos.x, bonusPos.z), new Vector2(PlayerObject.transform.position.x, PlayerObject.transform.position.z));
+				if (distanceToPlayer < 0.2)
 				{
 					// Give the player whatever special bonus it gave, and stop the
 					// game from running for a second while celebrating
@@ -1456,36 +1456,36 @@ public class GameScript : MonoBehaviour
 				}
 
 				// Move the ghost
-				int oldPlayerPositionWholeXCoord = (int)ghostScript.GhostPositionVector.x;
-				int oldPlayerPositionWholeZCoord = (int)ghostScript.GhostPositionVector.z;
+				int oldGhostPositionWholeXCoord = (int)ghostScript.GhostPositionVector.x;
+				int oldGhostPositionWholeZCoord = (int)ghostScript.GhostPositionVector.z;
 
 				if (!cantMove)
 				{
 					ghostScript.GhostPositionVector += modifiedSpeed * Time.deltaTime * ghostScript.GhostMovementVector;
 				}
 
-				int newPlayerPositionWholeXCoord = (int)ghostScript.GhostPositionVector.x;
-				int newPlayerPositionWholeZCoord = (int)ghostScript.GhostPositionVector.z;
+				int newGhostPositionWholeXCoord = (int)ghostScript.GhostPositionVector.x;
+				int newGhostPositionWholeZCoord = (int)ghostScript.GhostPositionVector.z;
 
-				if ((newPlayerPositionWholeXCoord != oldPlayerPositionWholeXCoord)
-					|| (newPlayerPositionWholeZCoord != oldPlayerPositionWholeZCoord)
+				if ((newGhostPositionWholeXCoord != oldGhostPositionWholeXCoord)
+					|| (newGhostPositionWholeZCoord != oldGhostPositionWholeZCoord)
 					|| (ghostScript.GhostMovementVector == Vector3.zero))
 				{
 					// Choose the direction to move in
-					int newPlayerPositionXCoord = (int)Mathf.Round(ghostScript.GhostPositionVector.x);
-					int newPlayerPositionZCoord = (int)Mathf.Round(ghostScript.GhostPositionVector.z);
+					int newGhostPositionXCoord = (int)Mathf.Round(ghostScript.GhostPositionVector.x);
+					int newGhostPositionZCoord = (int)Mathf.Round(ghostScript.GhostPositionVector.z);
 
 					// Work out possible movement choices (must be an available path and not backing up)
 					List<Vector3> directionsAvailable = new List<Vector3>();
 
 					bool canEnterGhostHouse = false;
-					if (((newPlayerPositionXCoord == GhostStartPosX) && (newPlayerPositionZCoord == GhostStartPosZ)) || (ghostScript.GhostMode == GhostScript.GhostModes.Eaten))
+					if (((newGhostPositionXCoord == GhostStartPosX) && (newGhostPositionZCoord == GhostStartPosZ)) || (ghostScript.GhostMode == GhostScript.GhostModes.Eaten))
 					{
 						// Eyes can go back in the house
 						canEnterGhostHouse = true;
 					}
 
-					if ((newPlayerPositionXCoord == GhostStartPosX) && (newPlayerPositionZCoord == GhostStartPosZ) && (ghostScript.GhostMode != GhostScript.GhostModes.Eaten))
+					if ((newGhostPositionXCoord == GhostStartPosX) && (newGhostPositionZCoord == GhostStartPosZ) && (ghostScript.GhostMode != GhostScript.GhostModes.Eaten))
 					{
 						// Not eyes, force them out of the house including the exit
 						directionsAvailable.Add(new Vector3(0, 0, 1));
@@ -1495,9 +1495,9 @@ public class GameScript : MonoBehaviour
 						// Not in the ghost house or are eyes
 						foreach (Vector3 currentMovementDirection in PossibleMovementDirections)
 						{
-							if ((currentMovementDirection != -ghostScript.GhostMovementVector) || ((newPlayerPositionXCoord == GhostStartPosX) && (newPlayerPositionZCoord == GhostStartPosZ)))
+							if ((currentMovementDirection != -ghostScript.GhostMovementVector) || ((newGhostPositionXCoord == GhostStartPosX) && (newGhostPositionZCoord == GhostStartPosZ)))
 							{
-								char levelItem = GetLevelItemAt(newPlayerPositionXCoord + (int)currentMovementDirection.x, newPlayerPositionZCoord + (int)currentMovementDirection.z);
+								char levelItem = GetLevelItemAt(newGhostPositionXCoord + (int)currentMovementDirection.x, newGhostPositionZCoord + (int)currentMovementDirection.z);
 								if ((!IsWall(levelItem)) || ((levelItem == 'h') && canEnterGhostHouse))
 								{
 									if ((levelItem != 'x') || (currentMovementDirection.z == -1))
@@ -1575,7 +1575,7 @@ public class GameScript : MonoBehaviour
                                             break;
 
                                         case GhostScript.GhostNames.Clyde:
-                                            if (DistanceSquaredToTarget(newPlayerPositionXCoord, newPlayerPositionZCoord, (int)PlayerPositionVector.x, (int)PlayerPositionVector.z) <= 16)
+                                            if (DistanceSquaredToTarget(newGhostPositionXCoord, newGhostPositionZCoord, (int)PlayerPositionVector.x, (int)PlayerPositionVector.z) <= 16)
                                             {
                                                 // Target the player sprite
                                                 bestTargetXCoord = (int)PlayerPositionVector.x;
@@ -1592,13 +1592,13 @@ public class GameScript : MonoBehaviour
 
                                         case GhostScript.GhostNames.Funky:
                                             // Target the sue ghost
-                                            Vector3 ssii = GetGhostPosition(GhostScript.GhostNames.Sue);
-                                            bestTargetXCoord = (int)ssii.x;
-                                            bestTargetZCoord = (int)ssii.z;
+                                            Vector3 suePosition = GetGhostPosition(GhostScript.GhostNames.Sue);
+                                            bestTargetXCoord = (int)suePosition.x;
+                                            bestTargetZCoord = (int)suePosition.z;
                                             break;
 
                                         case GhostScript.GhostNames.Spunky:
-                                            if (DistanceSquaredToTarget(newPlayerPositionXCoord, newPlayerPositionZCoord, (int)PlayerPositionVector.x, (int)PlayerPositionVector.z) <= 16)
+                                            if (DistanceSquaredToTarget(newGhostPositionXCoord, newGhostPositionZCoord, (int)PlayerPositionVector.x, (int)PlayerPositionVector.z) <= 16)
                                             {
                                                 // Target the player sprite
                                                 bestTargetXCoord = (int)PlayerPositionVector.x;
@@ -1626,7 +1626,7 @@ public class GameScript : MonoBehaviour
 
 							foreach (Vector3 testDirection in directionsAvailable)
 							{
-                                int distance = DistanceSquaredToTarget(newPlayerPositionXCoord + (int)testDirection.x, newPlayerPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
+                                int distance = DistanceSquaredToTarget(newGhostPositionXCoord + (int)testDirection.x, newGhostPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
                                 if (distance < closestDistance)
                                 {
                                     // This is simply a closer tile
@@ -1637,7 +1637,7 @@ public class GameScript : MonoBehaviour
                                 if (LevelData.LevelLayout.IsWrapped)
                                 {
                                     // Check the same distance from the left-hand side of the maze
-                                    distance = DistanceSquaredToTarget(newPlayerPositionXCoord + (int)testDirection.x + LevelData.LevelLayout.LevelWidth, newPlayerPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
+                                    distance = DistanceSquaredToTarget(newGhostPositionXCoord + (int)testDirection.x + LevelData.LevelLayout.LevelWidth, newGhostPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
                                     if (distance < closestDistance)
                                     {
                                         // This is simply a closer tile
@@ -1646,7 +1646,7 @@ public class GameScript : MonoBehaviour
                                     }
 
                                     // Check the same distance from the right side
-                                    distance = DistanceSquaredToTarget(newPlayerPositionXCoord + (int)testDirection.x - LevelData.LevelLayout.LevelWidth, newPlayerPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
+                                    distance = DistanceSquaredToTarget(newGhostPositionXCoord + (int)testDirection.x - LevelData.LevelLayout.LevelWidth, newGhostPositionZCoord + (int)testDirection.z, bestTargetXCoord, bestTargetZCoord);
                                     if (distance < closestDistance)
                                     {
                                         // This is simply a closer tile
@@ -1676,7 +1676,7 @@ public class GameScript : MonoBehaviour
                 }
 
                 // Check whether a ghost has entered its starting location and is eyes, changes back to alive
-                if ((ghostScript.GhostMode == GhostScript.GhostModes.Eaten) && (newPlayerPositionWholeXCoord == GhostStartPosX) && newPlayerPositionWholeZCoord == GhostStartPosZ)
+                if ((ghostScript.GhostMode == GhostScript.GhostModes.Eaten) && (newGhostPositionWholeXCoord == GhostStartPosX) && newGhostPositionWholeZCoord == GhostStartPosZ)
                 {
                     // The ghost is now alive and can exit the ghost house and chase Pac-man
                     ghostScript.GhostMode = GhostScript.GhostModes.Chase;

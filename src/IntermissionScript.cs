@@ -184,8 +184,8 @@ public class IntermissionScript : MonoBehaviour
                 break;
 
             case LevelBuilder.LevelTypes.JunglySteps:
-                var JunglySteps = -6.0f;
-                PlayerObject.gameObject.transform.position = new Vector3(JunglySteps, 0f, 0);
+                var JunglyStepsAnchorX = -6.0f;
+                PlayerObject.gameObject.transform.position = new Vector3(JunglyStepsAnchorX, 0f, 0);
                 PlayerObject.GetComponent<PlayerScript>().ChompSpeed = 0.5f;
                 AddGhostSquadron(PlayerObject.gameObject.transform.position + new Vector3(-2, 0, -4), 12, 12, 1.0f, 1.0f);
                 _uiLabelTop.text = "\nLet's go to Jungly Steps.\n\nYou better watch out...\n\nAnyway, the show must go on!";

@@ -144,8 +144,8 @@ public class LevelSelectScript : MonoBehaviour
             float newY = baseY + Mathf.Cos(yAngle) * yAmplitude;
             plane.transform.rotation = Quaternion.Euler(newX, newY, baseZ);
 
-            var w = Math.Abs(i - (_currentLevel - 1)) * 2;
-            var targetPosition = new Vector3(i * _levelSpacing, 0, w);
+            var targetZ = Math.Abs(i - (_currentLevel - 1)) * 2;
+            var targetPosition = new Vector3(i * _levelSpacing, 0, targetZ);
             plane.transform.position = Vector3.Slerp(plane.transform.position, targetPosition, Time.deltaTime * 4);
         }
     }

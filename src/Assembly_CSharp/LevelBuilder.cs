@@ -330,32 +330,32 @@ internal static class LevelBuilder
 			];
 		}
 
-		LevelData lastLevel = AllLevelData[(currentLevel - 1) % AllLevelData.Count];
-		lastLevel.SuePresent = lastLevel.FunkyJumps = lastLevel.SpunkyPresent = false;
-		lastLevel.FunkyCount = 0;
+		LevelData levelData = AllLevelData[(currentLevel - 1) % AllLevelData.Count];
+		levelData.SuePresent = levelData.FunkyJumps = levelData.SpunkyPresent = false;
+		levelData.FunkyCount = 0;
 
 		if (currentLevel >= 2)
 		{
-			lastLevel.SuePresent = true;
+			levelData.SuePresent = true;
 		}
 		if (currentLevel >= 8)
 		{
-			lastLevel.FunkyCount = 2;
+			levelData.FunkyCount = 2;
 		}
 		else if (currentLevel >= 3)
 		{
-			lastLevel.FunkyCount = 1;
+			levelData.FunkyCount = 1;
 		}
 		if (currentLevel >= 5)
 		{
-			lastLevel.FunkyJumps = true;
+			levelData.FunkyJumps = true;
 		}
 		if (currentLevel >= 7)
 		{
-			lastLevel.SpunkyPresent = true;
+			levelData.SpunkyPresent = true;
 		}
 
-		return lastLevel;
+		return levelData;
 	}
 
 	private static LevelLayout GetLevelLayout(LevelTypes levelType)
