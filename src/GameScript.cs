@@ -762,7 +762,7 @@ public class GameScript : MonoBehaviour
 
         if ((levelItem == 'H') || (levelItem == 'h') || (levelItem == 'x'))
         {
-            InstantiateWithLevelMirrors(CandyChocolate, mapPositionVector + new Vector3(0f, 0f - 0f, 0f));
+            InstantiateWithLevelMirrors(CandyChocolate, mapPositionVector + new Vector3(0f, 0f, 0f));
         }
     }
 
@@ -1537,7 +1537,7 @@ public class GameScript : MonoBehaviour
                                     bestTargetXCoord = GhostStartPosX;
                                     bestTargetZCoord = GhostStartPosZ;
                                 }
-                                else if ((IsScatterMode()) && ((int)ghostScript.GhostName < 4))
+                                else if ((IsScatterMode()) && (ghostScript.GhostName < GhostScript.GhostNames.Sue))
                                 {
                                     // Head for the scatter location
                                     Vector3 scatterLocation = ghostScript.GetScatterLocation();
@@ -1687,7 +1687,7 @@ public class GameScript : MonoBehaviour
                 }
 
                 // Now check whether the ghost has touched the player, outside credits mode
-                if ((Vector3.Distance(new Vector3(ghostScript.GhostPositionVector.x, ghostScript.GhostPositionVector.y, ghostScript.GhostPositionVector.z), new Vector3(PlayerPositionVector.x, PlayerPositionVector.y, PlayerPositionVector.z)) < 0.35f)
+                if ((Vector3.Distance(ghostScript.GhostPositionVector, PlayerPositionVector) < 0.35f)
 					&& (!PlayerDied) && !IsInCreditsMode)
 				{
 					if (ghostScript.GhostMode == GhostScript.GhostModes.Frightened)

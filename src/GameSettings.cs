@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 // Importable settings
 static class GameSettings
@@ -18,7 +19,7 @@ static class GameSettings
     internal static int MaxLevelReached { get; set; } = 1;
 
     // internal methods
-    internal static void LoadSettings(UnityEngine.InputSystem.InputActionAsset inputActionAsset)
+    internal static void LoadSettings(InputActionAsset inputActionAsset)
     {
         MusicVolume = (VolumeLevels)PlayerPrefs.GetInt(nameof(MusicVolume), (int)MusicVolume);
         SoundEffectsVolume = (VolumeLevels)PlayerPrefs.GetInt(nameof(SoundEffectsVolume), (int)SoundEffectsVolume);
@@ -26,7 +27,7 @@ static class GameSettings
         CameraType = (CameraTypes)PlayerPrefs.GetInt(nameof(CameraType), (int)CameraType);
         CameraZoom = (CameraZoomLevels)PlayerPrefs.GetInt(nameof(CameraZoom), (int)CameraZoom);
         InputBindings = PlayerPrefs.GetString(nameof(InputBindings), InputBindings);
-        UnityEngine.InputSystem.InputActionRebindingExtensions.LoadBindingOverridesFromJson(inputActionAsset, InputBindings);
+        inputActionAsset.LoadBindingOverridesFromJson(InputBindings);
         HighScoreName = PlayerPrefs.GetString(nameof(HighScoreName));
         MaxLevelReached = PlayerPrefs.GetInt(nameof(MaxLevelReached), MaxLevelReached);
     }

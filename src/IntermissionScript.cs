@@ -55,10 +55,10 @@ public class IntermissionScript : MonoBehaviour
     public AudioClip SoundClip_Jump;
     public UIDocument IntermissionUI;
 
-    UnityEngine.UIElements.Label _uiLabelTop;
-    UnityEngine.UIElements.Label _uiLabelBottom;
-    UnityEngine.UIElements.VisualElement _filmStripLeft;
-    UnityEngine.UIElements.VisualElement _filmStripRight;
+    Label _uiLabelTop;
+    Label _uiLabelBottom;
+    VisualElement _filmStripLeft;
+    VisualElement _filmStripRight;
     float sceneTime;
     float _playerJumpTime;
     GameObject _playerObjectClone;
@@ -95,19 +95,16 @@ public class IntermissionScript : MonoBehaviour
         _audioSourceEffects.volume = GameSettings.GetVolumeFloatFromVolumeLevel(GameSettings.SoundEffectsVolume);
 
         // Retrieve level type for intermission
-        int levelIndex = GameState.CurrentLevel;
-
-        // Retrieve level type for intermission
         var levelData = LevelBuilder.GetLevelData(GameState.CurrentLevel);
         _levelType = levelData.LevelLayout.LevelType;
 
         _playerScript = PlayerObject.GetComponent<PlayerScript>();
 
         var root = IntermissionUI.rootVisualElement;
-        _uiLabelTop = root.Q<UnityEngine.UIElements.Label>("TopText");
-        _uiLabelBottom = root.Q<UnityEngine.UIElements.Label>("BottomText");
-        _filmStripLeft = root.Q<UnityEngine.UIElements.VisualElement>("FilmStripLeftInner");
-        _filmStripRight = root.Q<UnityEngine.UIElements.VisualElement>("FilmStripRightInner");
+        _uiLabelTop = root.Q<Label>("TopText");
+        _uiLabelBottom = root.Q<Label>("BottomText");
+        _filmStripLeft = root.Q<VisualElement>("FilmStripLeftInner");
+        _filmStripRight = root.Q<VisualElement>("FilmStripRightInner");
 
         Ghost1.SetActive(false);
         Ghost2.SetActive(false);
@@ -842,7 +839,7 @@ public class IntermissionScript : MonoBehaviour
                 break;
         }
 
-        var position = new Vector3((float)UnityEngine.Random.Range(-4, 4), -0.3f, (float)UnityEngine.Random.Range(-3, 3));
+        var position = new Vector3(UnityEngine.Random.Range(-4, 4), -0.3f, UnityEngine.Random.Range(-3, 3));
         if (position.z == 0f)
         {
             position += new Vector3(0, 0, 1);
@@ -893,7 +890,7 @@ public class IntermissionScript : MonoBehaviour
                 break;
         }
 
-        var rotation = Quaternion.AngleAxis((float)UnityEngine.Random.Range(-20, 20), Vector3.up);
+        var rotation = Quaternion.AngleAxis(UnityEngine.Random.Range(-20, 20), Vector3.up);
         var candy = Instantiate(candyTypeToUse, position, rotation);
         candy.transform.localScale = new Vector3(scale, scale, scale);
 

@@ -66,8 +66,7 @@ public class LevelSelectScript : MonoBehaviour
         audioSourceMusic = myAudioSourceList.First();
         audioSourceEffects = myAudioSourceList.Last();
 
-        var effectsVolume = GameSettings.GetVolumeFloatFromVolumeLevel(GameSettings.SoundEffectsVolume);
-        audioSourceEffects.volume = effectsVolume;
+        audioSourceEffects.volume = GameSettings.GetVolumeFloatFromVolumeLevel(GameSettings.SoundEffectsVolume);
 
 
         inputActionUp = InputSystem.actions.FindAction("Up");
@@ -166,8 +165,6 @@ public class LevelSelectScript : MonoBehaviour
         {
             levelName = $">> Locked <<\nFinish level {_currentLevel - 1} to unlock";
         }
-        var bottomLabelText = $"Level {_currentLevel}\n{levelName}";
-
-        _elementBottomText.text = bottomLabelText;
+        _elementBottomText.text = $"Level {_currentLevel}\n{levelName}";
     }
 }

@@ -61,7 +61,7 @@ public class MainMenuScript : MonoBehaviour
         }
     }
 
-    internal void InitialiseMenuSystem(List<AudioSource> audioSources = default(List<AudioSource>))
+    internal void InitialiseMenuSystem(List<AudioSource> audioSources = null)
     {
         GameSettings.LoadSettings(inputActionAsset);
 
@@ -192,14 +192,12 @@ public class MainMenuScript : MonoBehaviour
                 // In game main menu
                 if (IsInGameMenu)
                 {
-                    var foundButton = _elementButtonContainer.Children().OfType<Button>().First();
-                    buttonToTrigger = foundButton;
+                    buttonToTrigger = _elementButtonContainer.Children().OfType<Button>().First();
                 }
             }
             else
             {
-                var foundButton = _elementButtonContainer.Children().OfType<Button>().Last();
-                buttonToTrigger = foundButton;
+                buttonToTrigger = _elementButtonContainer.Children().OfType<Button>().Last();
             }
         }
 
@@ -401,7 +399,7 @@ public class MainMenuScript : MonoBehaviour
 
         newButton.text = buttonText;
         newButton.style.unityFontStyleAndWeight = _buttonTemplate.style.unityFontStyleAndWeight;
-        newButton.style.color = menuItem.Colour ?? (StyleColor)_buttonTemplate.style.color;
+        newButton.style.color = menuItem.Colour ?? _buttonTemplate.style.color;
         newButton.style.marginLeft = _buttonTemplate.style.marginLeft;
         newButton.style.marginRight = _buttonTemplate.style.marginRight;
         newButton.style.marginTop = _buttonTemplate.style.marginTop;
@@ -803,7 +801,7 @@ public class MainMenuScript : MonoBehaviour
             if (!binding.isPartOfComposite)
             {
                 bool isKeyboard = binding.path.Contains("keyboard", StringComparison.OrdinalIgnoreCase);
-                bool selectKeyboard = _currentController == ControllerSelect.Keyboard ? true : false;
+                bool selectKeyboard = _currentController == ControllerSelect.Keyboard;
 
                 if (isKeyboard == selectKeyboard)
                 {
@@ -840,7 +838,7 @@ public class MainMenuScript : MonoBehaviour
 
             menuItem = new MenuItem();
             menuItem.Action = MenuItem.MenuItemActions.HighScoresItem;
-            menuItem.Text = pos.ToString().PadLeft(2, ' ') + ". " + se.Name.PadRight(7, ' ') + "  " + levelString.PadLeft(3, ' ') + "  " + se.Score.ToString().PadLeft(8, ' ');
+            menuItem.Text = pos.ToString().PadLeft(2, ' ') + ". " + se.Name.PadRight(HighScoreNameLength, ' ') + "  " + levelString.PadLeft(3, ' ') + "  " + se.Score.ToString().PadLeft(8, ' ');
             menuItem.Enabled = false;
             menuItem.Padding = pos == 10 ? 7 : 2;
 

@@ -15,7 +15,7 @@ public class PickupScript : MonoBehaviour
     void Update()
     {
         // as the item move through the level they need to be animated using their original board position, even as the block moves due to layout changes
-        Single floatYValue = (Mathf.Sin(Time.time * 2f + floatPosX + floatPosZ)) * 0.1f + 0.05f;
+        float floatYValue = (Mathf.Sin(Time.time * 2f + floatPosX + floatPosZ)) * 0.1f + 0.05f;
         gameObject.transform.position = new Vector3(gameObject.transform.position.x, floatYValue, gameObject.transform.position.z);
     }
 
